@@ -70,7 +70,7 @@ namespace net.zaltatec.revit.licensee
 
         private Boolean IsValid()
         {
-            return this.license != null &&
+            return this.license != null && this.signaturevalid &&
                 (DateTime.Now.CompareTo(this.license.Validuntil) < 0 || this.license.Unlimited) &&
                 application.Equals(this.license.Application);
 
