@@ -112,6 +112,12 @@ namespace Tests
 
             var untabled = doc.Add(new Element { Category = new Category(BuiltInCategory.OST_Views) });
             Assert.Equal("Areas", Open(untabled).CategoriesSelectedValue.Name);
+
+            // Started in a section, no view is preselected, and none chosen tags nothing.
+            doc.ActiveView = doc.Add(new View { Name = "Section", ViewType = ViewType.Section });
+            viewModel = Open(thick);
+            Assert.Null(viewModel.ViewEntry);
+            Assert.Empty(Tag(viewModel).tags);
         }
 
         [Fact]
@@ -130,6 +136,11 @@ namespace Tests
             row.SelectedFilterType = "Type parameter";
             Assert.Equal(new[] { "Type Mark" }, row.FilterParameters.Select(p => p.Definition.Name));
             Assert.Equal("W1", row.FilterValue);
+
+            var room = doc.Add(new Element { Category = new Category(BuiltInCategory.OST_Rooms) });
+            Filter roomRow = Open(room).Filters.Single();
+            roomRow.SelectedFilterType = "Type parameter";
+            Assert.Empty(roomRow.FilterParameters);
         }
 
         [Fact]
@@ -140,14 +151,14 @@ namespace Tests
             viewModel.Filters.Add(lengthRow);
             lengthRow.SelectedFilterParameter = lengthRow.FilterParameters.Single(p => p.Definition.Name == "Length");
             lengthRow.SelectedFilterCondition = "GreaterOrEqual";
-            lengthRow.FilterValue = "0";
+            lengthRow.FilterValue = "10";
             viewModel.AddLeader = false;
             viewModel.TagOrientation = TagOrientation.Vertical;
             viewModel.TagsSelectedValue = wallTagB;
 
             var (tags, shown) = Tag(viewModel);
 
-            // Comments begin with "exterior" and Length is at least the selected wall's 12.5.
+            // Comments begin with "exterior" and Length is at least 10.
             Assert.Equal(new Element[] { thick, curved }, tags.Select(t => t.TaggedElement));
             Assert.Equal("(2, 5.5, 0)", tags[0].HeadPosition.ToString());
             Assert.Equal("(20, 300, 0)", tags[1].HeadPosition.ToString());
@@ -163,6 +174,10 @@ namespace Tests
 
             lengthRow.InverseValue = true;
             Assert.Equal(new Element[] { shortWall }, Tag(viewModel).tags.Select(t => t.TaggedElement));
+
+            lengthRow.InverseValue = false;
+            lengthRow.FilterValue = "20";
+            Assert.Equal(new Element[] { curved }, Tag(viewModel).tags.Select(t => t.TaggedElement));
         }
 
         [Fact]
@@ -174,6 +189,13 @@ namespace Tests
             Assert.Equal("(5, 301, 0)", tags[0].HeadPosition.ToString());
             Assert.Equal(doorTag.Id, tags[0].GetTypeId());
             Assert.Contains("1 elements tagged.", shown);
+
+            // A blank Comments value filters as empty text; with no window tag types the default type stays.
+            var window = doc.Add(new Element { Category = new Category(BuiltInCategory.OST_Windows), Location = new LocationPoint(new XYZ(9, 1, 0)) }, plan);
+            window.Parameters.Add(new Parameter(Comments, "Comments", StorageType.String, null));
+            IndependentTag windowTag = Tag(Open(window)).tags.Single();
+            Assert.Same(window, windowTag.TaggedElement);
+            Assert.Null(windowTag.GetTypeId());
         }
     }
 }

@@ -119,9 +119,10 @@ namespace net.zaltatec.revit.tagbyfilter
             }
 
 
+            // All tags go into one transaction, so they appear together as a single undo step; an
+            // exception leaves it uncommitted, and disposing it then rolls it back.
+            using (Transaction transaction = new Transaction(doc))
             {
-                // All tags go into one transaction, so they appear together as a single undo step.
-                Transaction transaction = new Transaction(doc);
                 transaction.Start("Add Tags");
                 var elements = elementCollector.ToList<Element>();
                 foreach (Element element in elements)
@@ -209,10 +210,11 @@ namespace net.zaltatec.revit.tagbyfilter
             var tag = tagCreator.NewTag(view, element, AddLeader, mode, orientation, midpoint);
 
 
-            // tagtype has to be a FamilySymbol; the tag is created with the default type and then
-            // switched to the chosen one.
+            // The tag is created with the default type and then switched to the chosen FamilySymbol;
+            // with none chosen it keeps the default.
             var fs = tagtype as FamilySymbol;
-            tag.ChangeTypeId(fs.Id);
+            if (fs != null)
+                tag.ChangeTypeId(fs.Id);
         }
 
         /// <summary>

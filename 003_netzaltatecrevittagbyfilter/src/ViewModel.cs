@@ -85,14 +85,14 @@ namespace net.zaltatec.revit.tagbyfilter
             // to the category chosen during construction as well as later ones.
             PropertyChanged += filter.OnCategoryChange;
 
-            // Views are listed by name and the current view is preselected; if the current view is
-            // not among them, ViewEntry stays null.
+            // Views are listed by name and the current view is preselected; if there is no current
+            // view or it is not among them, ViewEntry stays null.
             List<Element> views = tagbyfilter.views.OrderBy(x => x.Name).ToList();
             viewEntries = new ObservableCollection<Element>(views);
             // The foreach casts every entry to View, so every element in tagbyfilter.views must be
             // a View or this loop throws.
             foreach (View v in viewEntries)
-			if (v.Id == tagbyfilter.currentView.Id)
+			if (tagbyfilter.currentView != null && v.Id == tagbyfilter.currentView.Id)
                 ViewEntry = v;
 
 			// Matches the picked element's category against the table by comparing the
@@ -158,17 +158,17 @@ namespace net.zaltatec.revit.tagbyfilter
 		}
 
 		/// <summary>
-		/// Every assignment reloads the tag types for the category's tag category, so a null value
-		/// would throw when TagType is read.
+		/// Every assignment reloads the tag types for the current tag mode; tagging by category reads
+		/// the new value's TagType, so a null value would then throw.
 		/// </summary>
 		public CategoryTagMap CategoriesSelectedValue {
 			get{return categoriesSelectedValue;}
 			set {
 				categoriesSelectedValue = value;
 				OnPropertyChanged("CategoriesSelectedValue");
-			// This runs after notifying listeners, so subscribers see the new category while Tags
-			// still holds the previous list.
-			UpdateTags(CategoriesSelectedValue.TagType);
+			// Reassigning the mode reloads Tags for it. This runs after notifying listeners, so
+			// subscribers see the new category while Tags still holds the previous list.
+			TagMode = tagMode;
 			}
 		}
 
@@ -252,10 +252,12 @@ namespace net.zaltatec.revit.tagbyfilter
 		}
 
 		/// <summary>
-		/// Passes the chosen view as a ViewPlan; any other kind of view arrives as null.
+		/// Passes the chosen view as a ViewPlan; with no plan view chosen nothing is tagged.
 		/// </summary>
 		public void StartTagging(){
             ViewPlan view = viewEntry as ViewPlan;
+            if (view == null)
+                return;
 
 			tagbyfilter.TagElementsByFilter(
                 view, 

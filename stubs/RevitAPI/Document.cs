@@ -32,6 +32,18 @@ namespace Autodesk.Revit.DB
         }
 
         public Element GetElement(ElementId id) => elements.FirstOrDefault(e => e.Id == id);
+
+        /// <summary>The stand-in model has no display units: values show and read as plain numbers.</summary>
+        public Units GetUnits() => new Units();
+
+        /// <summary>Removes the elements added after the first count, and from the views that show them.</summary>
+        internal void RemoveAfter(int count)
+        {
+            foreach (Element element in elements.Skip(count))
+                foreach (View view in elements.OfType<View>())
+                    view.ShownElementIds.Remove(element.Id);
+            elements.RemoveRange(count, elements.Count - count);
+        }
     }
 
     public class DocumentCreation
@@ -58,15 +70,29 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Transaction
+    /// <summary>Disposing a transaction that was started and not committed rolls it back.</summary>
+    public class Transaction : IDisposable
     {
         readonly Document document;
+        int countAtStart;
 
         public Transaction(Document document) { this.document = document; }
 
-        public void Start(string name) { document.IsModifiable = true; }
+        public void Start(string name)
+        {
+            document.IsModifiable = true;
+            countAtStart = document.Elements.Count();
+        }
 
         public void Commit() { document.IsModifiable = false; }
+
+        public void Dispose()
+        {
+            if (!document.IsModifiable)
+                return;
+            document.RemoveAfter(countAtStart);
+            document.IsModifiable = false;
+        }
     }
 
     /// <summary>

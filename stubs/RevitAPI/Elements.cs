@@ -77,6 +77,17 @@ namespace Autodesk.Revit.DB
     public class Definition
     {
         public string Name { get; set; }
+        public UnitType UnitType { get; set; }
+    }
+
+    /// <summary>A project's display units; the stand-in model has none.</summary>
+    public class Units { }
+
+    public static class UnitFormatUtils
+    {
+        /// <summary>Reads text as AsValueString shows it, here a plain invariant number.</summary>
+        public static bool TryParse(Units units, UnitType unitType, string text, out double value) =>
+            double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
     }
 
     public class Parameter

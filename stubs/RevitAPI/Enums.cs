@@ -40,6 +40,8 @@ namespace Autodesk.Revit.DB
 
     public enum StorageType { None, Integer, Double, String, ElementId }
 
+    public enum UnitType { UT_Undefined }
+
     /// <summary>The first value is the default, tagging by the element's category.</summary>
     public enum TagMode { TM_ADDBY_CATEGORY, TM_ADDBY_MULTICATEGORY, TM_ADDBY_MATERIAL }
 

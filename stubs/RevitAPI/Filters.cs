@@ -75,7 +75,7 @@ namespace Autodesk.Revit.DB
             : base(provider)
         {
             this.evaluator = evaluator;
-            this.value = value ?? "";
+            this.value = value ?? throw new ArgumentNullException(nameof(value));
             comparison = caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
         }
 

@@ -175,7 +175,7 @@ namespace net.zaltatec.revit.tagbyfilter.filter
               new FilterStringRule(
                 filterableValueProvider,
                 filterStringRuleEvaluator,
-                FilterValue, true);
+                FilterValue ?? "", true);
 
             // InverseValue turns the rule into its negation.
             ElementParameterFilter parameterFilter = new ElementParameterFilter(filterRule, InverseValue);
@@ -210,18 +210,24 @@ namespace net.zaltatec.revit.tagbyfilter.filter
         private Autodesk.Revit.DB.ElementParameterFilter applyNumericFilter(Parameter parameter)
         {
             var filterableValueProvider = new ParameterValueProvider(parameter.Id);
-            // The comparison value is the selected parameter's own current value, not the text in
-            // FilterValue.
+            // The comparison value is the number in FilterValue, read in the project's display
+            // units; text that does not read as a number keeps the selected parameter's own value.
             var filterStringRuleEvaluator = getNumericFilter();
             FilterRule filterRule;
             if (parameter.StorageType == StorageType.Double)
             {
+                double value;
+                if (!UnitFormatUtils.TryParse(TagByFilter.SelectedElement.Document.GetUnits(), parameter.Definition.UnitType, FilterValue, out value))
+                    value = parameter.AsDouble();
                 // Doubles are compared with a tolerance of 0.000001 in Revit internal units.
-                filterRule = new FilterDoubleRule(filterableValueProvider, filterStringRuleEvaluator, parameter.AsDouble(), 0.000001);
+                filterRule = new FilterDoubleRule(filterableValueProvider, filterStringRuleEvaluator, value, 0.000001);
             }
             else
             {
-                filterRule = new FilterIntegerRule(filterableValueProvider, filterStringRuleEvaluator, parameter.AsInteger());
+                int value;
+                if (!int.TryParse(FilterValue, out value))
+                    value = parameter.AsInteger();
+                filterRule = new FilterIntegerRule(filterableValueProvider, filterStringRuleEvaluator, value);
             }
 
             ElementParameterFilter parameterFilter = new ElementParameterFilter(filterRule, InverseValue);
@@ -282,8 +288,10 @@ namespace net.zaltatec.revit.tagbyfilter.filter
                 {
                     ElementId typeid = TagByFilter.SelectedElement.GetTypeId();
                     // Type parameters are read from the element's type, looked up by its type id.
+                    // An element with no type, such as a room, leaves the list empty.
                     ElementType eltype = TagByFilter.SelectedElement.Document.GetElement(typeid) as ElementType;
-                    UpdateGuiParameter(eltype.Parameters);
+                    if (eltype != null)
+                        UpdateGuiParameter(eltype.Parameters);
                 }
             }
         }
