@@ -7,6 +7,8 @@ using Autodesk.Revit.UI.Selection;
 using System.Collections.Generic;
 using System;
 using System.Linq;
+using System.Collections.ObjectModel;
+using net.zaltatec.revit.tagbyfilter.filter;
 
 namespace net.zaltatec.revit.tagbyfilter
 {
@@ -28,12 +30,12 @@ namespace net.zaltatec.revit.tagbyfilter
             app = commandData.Application;
             uidoc = app.ActiveUIDocument;
             doc = uidoc.Document;
-            var _viewsCollector = new FilteredElementCollector(doc);
-            _viewsCollector.OfCategory(BuiltInCategory.OST_Views);
-            _viewsCollector.OfClass(typeof(ViewPlan));
+            var viewsCollector = new FilteredElementCollector(doc);
+            viewsCollector.OfCategory(BuiltInCategory.OST_Views);
+            viewsCollector.OfClass(typeof(ViewPlan));
             // Every ViewPlan in the document is offered, not just the views of the active level or
             // sheet.
-            _views = _viewsCollector.ToList<Element>();
+            _views = viewsCollector.ToList<Element>();
             // Only floor and ceiling plans count as a usable starting view; for any other active
             // view currentView stays null.
             if (doc.ActiveView.ViewType == ViewType.CeilingPlan || doc.ActiveView.ViewType == ViewType.FloorPlan)
@@ -54,11 +56,10 @@ namespace net.zaltatec.revit.tagbyfilter
         /// </summary>
         Element getSelectedElement()
         {
-            Autodesk.Revit.DB.ElementSet elementSet = uidoc.Selection.Elements;
+            ElementSet elementSet = uidoc.Selection.Elements;
             foreach (var element in elementSet)
             {
-                var tag = element;
-                return tag;
+                return element;
             }
             return null;
         }
@@ -73,8 +74,7 @@ namespace net.zaltatec.revit.tagbyfilter
 
         public FilteredElementCollector GetFamilySymbols(BuiltInCategory bic)
         {
-            var symbolsCollector = GetElementsOfType(typeof(FamilySymbol), bic);
-            return symbolsCollector;
+            return GetElementsOfType(typeof(FamilySymbol), bic);
         }
 
         public FilteredElementCollector GetElementsOfType(Type type, BuiltInCategory bic)
@@ -91,8 +91,8 @@ namespace net.zaltatec.revit.tagbyfilter
             return collector;
         }
 
-        public void TagElementsByFilter(ViewPlan view, BuiltInCategory category, Element tag,
-          System.Collections.ObjectModel.ObservableCollection<net.zaltatec.revit.tagbyfilter.filter.Filter> filters,
+        public void TagElementsByFilter(ViewPlan view, BuiltInCategory category, Element tagtype,
+          ObservableCollection<Filter> filters,
           bool AddLeader,
           TagOrientation orientation,
           TagMode mode
@@ -106,7 +106,7 @@ namespace net.zaltatec.revit.tagbyfilter
             elementCollector.OfCategory(category);
             // One element filter per dialog condition, all combined with AND below.
             List<ElementFilter> filterlist = new List<ElementFilter>();
-            foreach (net.zaltatec.revit.tagbyfilter.filter.Filter filter in filters)
+            foreach (Filter filter in filters)
             {
                 filterlist.Add(filter.apply());
             }
@@ -127,7 +127,7 @@ namespace net.zaltatec.revit.tagbyfilter
                 var elements = elementCollector.ToList<Element>();
                 foreach (Element element in elements)
                 {
-                    addTagToElement(view, element, tag, AddLeader, orientation, mode);
+                    addTagToElement(view, element, tagtype, AddLeader, orientation, mode);
                 }
                 transaction.Commit();
                 // Count() runs the collector again after the commit, so the number shown is the
@@ -155,35 +155,31 @@ namespace net.zaltatec.revit.tagbyfilter
                     // For a straight wall the offset is three times its width; any other
                     // line-based element uses 100. For example a wall 0.5 wide gives 1.5 here, and
                     // placeTag then moves the tag up by 4.5.
-                    double widthBb = curWall != null ? 3 * curWall.Width : 100;
+                    double offset = curWall != null ? 3 * curWall.Width : 100;
                     var midpoint = Midpoint(curve.get_EndPoint(0), curve.get_EndPoint(1));
-                    placeTag(view, element, tagtype, midpoint, widthBb, AddLeader, orientation, mode);
+                    placeTag(view, element, tagtype, midpoint, offset, AddLeader, orientation, mode);
                 }
 
                 else if (curve is Arc)
                 {
-                    var circle = curve as Arc;
                     // Arcs and the other non-straight curves are tagged at their start point, not
                     // at their middle.
-                    placeTag(view, element, tagtype, circle.get_EndPoint(0), 100, AddLeader, orientation, mode);
+                    placeTag(view, element, tagtype, curve.get_EndPoint(0), 100, AddLeader, orientation, mode);
                 }
 
                 else if (curve is Ellipse)
                 {
-                    var elipse = curve as Ellipse;
-                    placeTag(view, element, tagtype, elipse.get_EndPoint(0), 100, AddLeader, orientation, mode);
+                    placeTag(view, element, tagtype, curve.get_EndPoint(0), 100, AddLeader, orientation, mode);
                 }
 
                 else if (curve is HermiteSpline)
                 {
-                    var spline = curve as HermiteSpline;
-                    placeTag(view, element, tagtype, spline.get_EndPoint(0), 100, AddLeader, orientation, mode);
+                    placeTag(view, element, tagtype, curve.get_EndPoint(0), 100, AddLeader, orientation, mode);
                 }
 
                 else if (curve is NurbSpline)
                 {
-                    var spline = curve as NurbSpline;
-                    placeTag(view, element, tagtype, spline.get_EndPoint(0), 100, AddLeader, orientation, mode);
+                    placeTag(view, element, tagtype, curve.get_EndPoint(0), 100, AddLeader, orientation, mode);
                 }
             }
             else if (element.Location is LocationPoint)
@@ -197,17 +193,16 @@ namespace net.zaltatec.revit.tagbyfilter
         /// The tag is moved along +Y by three times the offset, so the default of 100 puts it 300
         /// model units above the anchor.
         /// </summary>
-        void placeTag(View view, Element element, Element tagtype, XYZ midpoint, double offset,
+        void placeTag(View view, Element element, Element tagtype, XYZ anchor, double offset,
           bool AddLeader,
           TagOrientation orientation,
           TagMode mode
           )
         {
-            var tagCreator = doc.Create;
             double offsetY = 3 * offset;
-            midpoint += offsetY * XYZ.BasisY;
+            anchor += offsetY * XYZ.BasisY;
 
-            var tag = tagCreator.NewTag(view, element, AddLeader, mode, orientation, midpoint);
+            var tag = doc.Create.NewTag(view, element, AddLeader, mode, orientation, anchor);
 
 
             // The tag is created with the default type and then switched to the chosen FamilySymbol;
@@ -222,10 +217,7 @@ namespace net.zaltatec.revit.tagbyfilter
         /// </summary>
         public static XYZ Midpoint(XYZ p, XYZ q)
         {
-            var pMq = q - p;
-            var dmp = 0.5 * pMq;
-            var mid = p + dmp;
-            return mid;
+            return p + 0.5 * (q - p);
         }
 
 
