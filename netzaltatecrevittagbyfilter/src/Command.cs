@@ -18,20 +18,20 @@ namespace net.zaltatec.revit.tagbyfilter
             if (!licensee.Validator())
                 return Result.Cancelled;
 
-            ElementSet elements2 = commandData.Application.ActiveUIDocument.Selection.Elements;
+            ElementSet selectedElements = commandData.Application.ActiveUIDocument.Selection.Elements;
 
-            if (elements2.Size == 1) {
+            if (selectedElements.Size == 1) {
                 TagByFilter tagbyfilter = new TagByFilter (commandData);
                 ViewModel vm = new ViewModel(tagbyfilter);
-                MainWindow roomWindow = new MainWindow()
+                MainWindow mainWindow = new MainWindow()
                 {
                    DataContext = vm
                 };
 
                 // Tagging runs only after the modal dialog closes without cancelling; closing it
                 // any other way still returns Succeeded.
-                roomWindow.ShowDialog();
-                if (!roomWindow.isCancelled)
+                mainWindow.ShowDialog();
+                if (!mainWindow.isCancelled)
                     vm.StartTagging();
                 return Result.Succeeded;
                 

@@ -239,8 +239,8 @@ namespace net.zaltatec.revit.tagbyfilter
 			Tags.Clear();
 			List<Element> families = tagbyfilter.GetFamilySymbols(category).OrderBy(x => x.Name).ToList();
 
-            foreach (Element k in families){
-				this.Tags.Add(k);
+            foreach (Element family in families){
+				this.Tags.Add(family);
 			}
 				
 			if (Tags.Count > 0)
