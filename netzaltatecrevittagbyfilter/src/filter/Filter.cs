@@ -13,14 +13,11 @@ using System.ComponentModel;
 namespace net.zaltatec.revit.tagbyfilter.filter
 {
     /// <summary>
-    /// A class to handle the filter.
+    /// One row of the condition list: a parameter of the selected element, a comparison and a
+    /// value, turned into a Revit ElementParameterFilter by apply().
     /// </summary>
     public class Filter : INotifyPropertyChanged
     {
-        /// <summary>
-        /// One row of the condition list: a parameter of the selected element, a comparison and a
-        /// value, turned into a Revit ElementParameterFilter by apply().
-        /// </summary>
         ViewModel model;
         ObservableCollection<string> _filterTypes;
         string selectedFilterType;
@@ -42,7 +39,7 @@ namespace net.zaltatec.revit.tagbyfilter.filter
             // Setting the type runs UpdateGui, which fills the parameters from the selected
             // element and in turn the conditions. The two checks below only matter when that left
             // the lists empty.
-            SelectedFilterType = _filterTypes.First<string>();
+            SelectedFilterType = _filterTypes.First();
             if (_filterParameters.Count > 0)
             {
                 SelectedFilterParameter = _filterParameters.First();
@@ -149,25 +146,23 @@ namespace net.zaltatec.revit.tagbyfilter.filter
         /// Returns null for parameters stored as ElementId or with no value, and the caller adds
         /// that null to its filter list unchanged.
         /// </summary>
-        public Autodesk.Revit.DB.ElementParameterFilter apply()
+        public ElementParameterFilter apply()
         {
+            Parameter param = selectedFilterParameter;
+            switch (param.StorageType)
             {
-                Parameter param = selectedFilterParameter;
-                switch (param.StorageType)
-                {
-                    case StorageType.Double:
-                        return applyNumericFilter(param);
-                    case StorageType.Integer:
-                        return applyNumericFilter(param);
-                    case StorageType.String:
-                        return applyStringFilter(param);
-                    default:
-                        return null;
-                }
+                case StorageType.Double:
+                    return applyNumericFilter(param);
+                case StorageType.Integer:
+                    return applyNumericFilter(param);
+                case StorageType.String:
+                    return applyStringFilter(param);
+                default:
+                    return null;
             }
         }
 
-        private Autodesk.Revit.DB.ElementParameterFilter applyStringFilter(Parameter parameter)
+        private ElementParameterFilter applyStringFilter(Parameter parameter)
         {
             var filterableValueProvider = new ParameterValueProvider(parameter.Id);
             var filterStringRuleEvaluator = getStringFilter();
@@ -182,7 +177,7 @@ namespace net.zaltatec.revit.tagbyfilter.filter
             return parameterFilter;
         }
 
-        private Autodesk.Revit.DB.FilterStringRuleEvaluator getStringFilter()
+        private FilterStringRuleEvaluator getStringFilter()
         {
             switch (selectedFilterCondition)
             {
@@ -207,12 +202,12 @@ namespace net.zaltatec.revit.tagbyfilter.filter
             }
         }
 
-        private Autodesk.Revit.DB.ElementParameterFilter applyNumericFilter(Parameter parameter)
+        private ElementParameterFilter applyNumericFilter(Parameter parameter)
         {
             var filterableValueProvider = new ParameterValueProvider(parameter.Id);
             // The comparison value is the number in FilterValue, read in the project's display
             // units; text that does not read as a number keeps the selected parameter's own value.
-            var filterStringRuleEvaluator = getNumericFilter();
+            var filterNumericRuleEvaluator = getNumericFilter();
             FilterRule filterRule;
             if (parameter.StorageType == StorageType.Double)
             {
@@ -220,14 +215,14 @@ namespace net.zaltatec.revit.tagbyfilter.filter
                 if (!UnitFormatUtils.TryParse(TagByFilter.SelectedElement.Document.GetUnits(), parameter.Definition.UnitType, FilterValue, out value))
                     value = parameter.AsDouble();
                 // Doubles are compared with a tolerance of 0.000001 in Revit internal units.
-                filterRule = new FilterDoubleRule(filterableValueProvider, filterStringRuleEvaluator, value, 0.000001);
+                filterRule = new FilterDoubleRule(filterableValueProvider, filterNumericRuleEvaluator, value, 0.000001);
             }
             else
             {
                 int value;
                 if (!int.TryParse(FilterValue, out value))
                     value = parameter.AsInteger();
-                filterRule = new FilterIntegerRule(filterableValueProvider, filterStringRuleEvaluator, value);
+                filterRule = new FilterIntegerRule(filterableValueProvider, filterNumericRuleEvaluator, value);
             }
 
             ElementParameterFilter parameterFilter = new ElementParameterFilter(filterRule, InverseValue);
@@ -238,7 +233,7 @@ namespace net.zaltatec.revit.tagbyfilter.filter
         /// Only the five numeric comparisons are recognised here; any other condition name gives a
         /// null evaluator.
         /// </summary>
-        private Autodesk.Revit.DB.FilterNumericRuleEvaluator getNumericFilter()
+        private FilterNumericRuleEvaluator getNumericFilter()
         {
             switch (selectedFilterCondition)
             {
@@ -265,7 +260,6 @@ namespace net.zaltatec.revit.tagbyfilter.filter
             switch (args.PropertyName)
             {
                 case "CategoriesSelectedValue":
-                    ViewModel model = sender as ViewModel;
                     UpdateGui();
                     break;
             }
@@ -296,22 +290,22 @@ namespace net.zaltatec.revit.tagbyfilter.filter
             }
         }
 
-        private void UpdateGuiParameter(Autodesk.Revit.DB.ParameterSet parameters)
+        private void UpdateGuiParameter(ParameterSet parameters)
         {
-            List<Autodesk.Revit.DB.Parameter> list =
-              new List<Autodesk.Revit.DB.Parameter>();
-            foreach (Autodesk.Revit.DB.Parameter x in parameters)
+            List<Parameter> list =
+              new List<Parameter>();
+            foreach (Parameter x in parameters)
             {
                 list.Add(x);
             }
 
             // ElementId parameters are left out because apply() handles only Double, Integer and
             // String values. The remaining ones are sorted by name.
-            var doubleParameters = from x in list
+            var sortedParameters = from x in list
                                    where x.StorageType != StorageType.ElementId
                                    orderby x.Definition.Name
                                    select x;
-            foreach (Parameter parameter in doubleParameters)
+            foreach (Parameter parameter in sortedParameters)
             {
                 this.FilterParameters.Add(parameter);
             }
