@@ -31,7 +31,7 @@ namespace net.zaltatec.revit.tagbyfilter {
                   ToolTip = "Tags elements by defining a filter",
                   AvailabilityClassName = "net.zaltatec.revit.tagbyfilter.Command",
                   LargeImage = new BitmapImage(new Uri
-                          ("pack://application:,,,/" + "RevitTagByFilter;" + "Component/" + "images/tagbyfilter.png"))
+                          ("pack://application:,,,/RevitTagByFilter;Component/images/tagbyfilter.png"))
               };
             return pushButtonData;
         }

@@ -42,7 +42,7 @@ namespace net.zaltatec.revit.tagbyfilter
             Filter filter = button.DataContext as Filter;
             ObservableCollection<Filter> filters = (this.DataContext as ViewModel).Filters;
             int idx = filters.IndexOf(filter);
-            Filter newFilter = new Filter((this.DataContext as ViewModel));
+            Filter newFilter = new Filter(this.DataContext as ViewModel);
             filters.Insert(idx + 1, newFilter);
             (this.DataContext as ViewModel).PropertyChanged += newFilter.OnCategoryChange;
         }
